@@ -1,0 +1,4 @@
+public class GoalData
+{
+    public bool endSequenceStarted;
+}

@@ -1,0 +1,5 @@
+public enum HudFontSize
+{
+    Normal,
+    Large,
+}

@@ -1,0 +1,7 @@
+// What the primary action does.
+public enum InteractionMode
+{
+    Build,
+    Connect,
+    Remove,
+}

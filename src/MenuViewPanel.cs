@@ -1,0 +1,10 @@
+using UnityEngine.UIElements;
+
+// The base of the menus' panels.
+public class MenuViewPanel : VisualElement
+{
+    public MenuViewPanel()
+    {
+        AddToClassList("menu-view-panel");
+    }
+}

@@ -1,0 +1,6 @@
+public enum PiperInputType
+{
+    MouseButton,
+    KeyboardButton,
+    MouseScroll,
+}

@@ -1,0 +1,6 @@
+public enum PropKind
+{
+    Pipe,
+    Door,
+    Substrate,
+}

@@ -1,0 +1,5 @@
+public static class SteamManagerStatic
+{
+    // Whether SteamAPI.Init succeeded at start.
+    public static bool initialized;
+}
