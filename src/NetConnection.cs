@@ -48,7 +48,8 @@ public class NetConnection
         var socket = tcp.Client;
         try
         {
-            if (socket.Poll(0, SelectMode.SelectRead) && socket.Available == 0) return "closed by the other side";
+            if (!socket.Poll(0, SelectMode.SelectRead)) return null;
+            if (socket.Available == 0) return "closed by the other side";
             var chunk = new byte[socket.Available];
             received.AddRange(chunk[..socket.Receive(chunk)]);
         }
