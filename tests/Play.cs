@@ -44,6 +44,9 @@ public static class Play
 
     public static Button Button(VisualElement root, string text) => All(root).OfType<Button>().First(b => b.text == text);
 
+    // The settings panel's content of tab i (audio, graphics, interface, controls).
+    public static VisualElement Tab(VisualElement panel, int i) => All(panel).Where(e => e.ClassListContains("settings-content")).ElementAt(i);
+
     // The control of type T in the row labelled so.
     public static T Row<T>(VisualElement root, string label) where T : VisualElement => All(root)
         .First(row => row.Children().OfType<Label>().Any(l => l.text == label && l is not UnityEngine.UIElements.Button))
