@@ -16,8 +16,6 @@ namespace UnityEngine
         private static readonly HashSet<MonoBehaviour> started = new();
         private static float fixedTime, time;
 
-        public static float timeMs => time * 1000;
-
         internal static void Add(MonoBehaviour component)
         {
             live.Add(component);
@@ -51,7 +49,7 @@ namespace UnityEngine
             Time.deltaTime = deltaTime;
             time += deltaTime;
             foreach (var component in live.ToArray()) Call(component, "Update");
-            foreach (var item in scheduled.ToArray()) item.RunIfDue(timeMs);
+            foreach (var item in scheduled.ToArray()) item.RunIfDue(time * 1000);
             Input.EndFrame();
             Time.frameCount++;
         }

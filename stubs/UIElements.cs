@@ -30,7 +30,7 @@ namespace UnityEngine.UIElements
 
     public class ChangeEvent<T> : EventBase
     {
-        public T previousValue, newValue;
+        public T newValue;
     }
 
     public class ScheduledItem
@@ -126,7 +126,7 @@ namespace UnityEngine.UIElements
             set
             {
                 if (EqualityComparer<T>.Default.Equals(current, value)) return;
-                var evt = new ChangeEvent<T> { previousValue = current, newValue = value };
+                var evt = new ChangeEvent<T> { newValue = value };
                 current = value;
                 foreach (var callback in callbacks.ToArray()) callback(evt);
             }
@@ -152,11 +152,8 @@ namespace UnityEngine.UIElements
 
     public class DropdownField : BaseField<string>
     {
-        public readonly List<string> choices;
-
         public DropdownField(List<string> choices, int index)
         {
-            this.choices = choices;
             SetValueWithoutNotify(choices.Count > index ? choices[index] : null);
         }
     }

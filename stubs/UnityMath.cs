@@ -32,7 +32,7 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public static readonly Vector3 zero = new(0, 0, 0), forward = new(0, 0, 1);
+        public static readonly Vector3 forward = new(0, 0, 1);
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Math.Clamp(t, 0f, 1f);

@@ -55,7 +55,7 @@ public class LifecycleTests
         Play.Start(folder, "-load");
         Assert.Equal(new Vector3(3, 0, 4), Play.game.playerObject.transform.position);
         Play.Start(folder, "-load", "save0001.bin");
-        Assert.Equal(Vector3.zero, Play.game.playerObject.transform.position);
+        Assert.Equal(default, Play.game.playerObject.transform.position);
         Play.Start(folder, "-load", Path.Combine(SaveFolder, "save0002_b.bin"));
         Assert.Equal(new Vector3(3, 0, 4), Play.game.playerObject.transform.position);
     }
