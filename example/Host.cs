@@ -79,7 +79,8 @@ public static class Host
             var now = clock.Elapsed;
             Engine.Frame((float)(now - last).TotalSeconds);
             last = now;
-            Thread.Sleep(TimeSpan.FromSeconds(1.0 / 60) - (clock.Elapsed - now) is { Ticks: > 0 } wait ? wait : TimeSpan.Zero);
+            var wait = TimeSpan.FromSeconds(1.0 / 60) - (clock.Elapsed - now);
+            if (wait > TimeSpan.Zero) Thread.Sleep(wait);
         }
 
         Engine.DestroyAll();
