@@ -7,7 +7,7 @@ using UnityEngine;
 // file named takes the newest file in the save folder itself.
 public static class SnapPointStore
 {
-    public static readonly List<Vector3> points = new();
+    private static readonly List<Vector3> points = new();
 
     private static string path => Path.Join(Constants.saveGameFolder, "snappoints", "snappoints.json");
 
