@@ -42,6 +42,8 @@ public class LifecycleTests
         Play.Frames(1);
         Play.game.playerObject.transform.position = new Vector3(3, 0, 4);
         Play.Frames(1);
+        // File times are coarse: the second save must be seen as the newer.
+        System.Threading.Thread.Sleep(50);
         int callbacks = 0;
         Play.game.SaveGameDeferred(() => callbacks++, "_b");
         Play.Frames(2);
