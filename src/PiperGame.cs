@@ -333,12 +333,13 @@ public class PiperGame : MonoBehaviour
         if (saveGameQueued)
         {
             SaveGame(saveFileSuffix);
-            // The suffix is consumed and cleared before the callback so a callback that queues
-            // another save keeps its own suffix.
+            // The suffix and callback are consumed and cleared before the callback runs so a callback
+            // that queues another save keeps its own suffix and callback.
             saveGameQueued = false;
             saveFileSuffix = "";
-            saveCompletedCallback?.Invoke();
+            Action completed = saveCompletedCallback;
             saveCompletedCallback = null;
+            completed?.Invoke();
         }
 
         if (loadGameQueued)
