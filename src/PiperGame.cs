@@ -569,7 +569,7 @@ public class PiperGame : MonoBehaviour
             // Move player to their saved location
             bool playerFound = false;
             // Scans all 32 player slots for this player's saved position.
-            for (int i = 0; i < 32; i++)
+            for (int i = 0; i < PlayerList.capacity; i++)
             {
                 var playerData = world.data.players.get(i);
                 if (playerData.id == playerId)
@@ -689,7 +689,7 @@ public class PiperGame : MonoBehaviour
     public int ActivePlayerCount()
     {
         var activeCount = 0;
-        for (int i = 0; i < 32; i++)
+        for (int i = 0; i < PlayerList.capacity; i++)
         {
             var playerData = world.data.players.get(i);
             // Empty slots and the spectator are not counted as active players.
