@@ -59,17 +59,17 @@ public class PiperInput
         foreach (KeyCode key in allKeyCodes)
         {
             // Skip None and joystick button codes
-            if (key == 0 || (int)key >= 330) continue;
+            if (key == KeyCode.None || key >= KeyCode.JoystickButton0) continue;
             
             if (Input.GetKeyDown(key))
             {
                 // KeyCode.Mouse0 through KeyCode.Mouse6 are 323-329.
-                if ((int)key >= (int)KeyCode.Mouse0 && (int)key <= (int)KeyCode.Mouse6)
+                if (key >= KeyCode.Mouse0 && key <= KeyCode.Mouse6)
                 {
                     bind = new PiperInputBind
                     {
                         type = PiperInputType.MouseButton,
-                        mouseButtonIndex = (int)key - (int)KeyCode.Mouse0
+                        mouseButtonIndex = key - KeyCode.Mouse0
                     };
                 }
                 else
